@@ -311,13 +311,12 @@ namespace ImageControls
                         break;
                 }
 
-                // Destination and source both use the clip size from the origin, so a partial
-                // repaint draws the top-left part of the image scaled into the clipped rectangle's
-                // size, not the matching region.
-                Rectangle dest = new Rectangle(0, 0, pea.ClipRectangle.Width, pea.ClipRectangle.Height);
+                // The whole client rectangle is drawn; the graphics clip keeps a partial repaint
+                // to its own region.
+                Rectangle dest = ClientRectangle;
                 // An index outside the ImageList throws here; with the default index 0 an empty
                 // ImageList throws too.
-                pea.Graphics.DrawImage(ImageList.Images[index], dest, 0, 0, pea.ClipRectangle.Width, pea.ClipRectangle.Height, GraphicsUnit.Pixel, iaDefault);
+                pea.Graphics.DrawImage(ImageList.Images[index], dest, 0, 0, dest.Width, dest.Height, GraphicsUnit.Pixel, iaDefault);
             }
         }
 

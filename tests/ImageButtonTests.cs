@@ -24,6 +24,7 @@ namespace ImageControls.Tests
         public void RaiseMouseLeave() { OnMouseLeave(EventArgs.Empty); }
         public void RaiseLeftMouseDown() { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)); }
         public void Tick() { TimerOnTick(timer, EventArgs.Empty); }
+        public void PaintWith(PaintEventArgs pea) { OnPaint(pea); }
     }
 
     public class ImageButtonTests : IDisposable
@@ -148,6 +149,20 @@ namespace ImageControls.Tests
             button.Enabled = false;
             Assert.False(button.Pulse);
             Assert.False(timer.Enabled);
+        }
+
+        [Fact]
+        public void PartialRepaintDrawsThePictureInsideItsClip()
+        {
+            Rectangle clip = new Rectangle(30, 20, 30, 20);
+            using (Bitmap bitmap = new Bitmap(60, 40))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                g.SetClip(clip);
+                button.PaintWith(new PaintEventArgs(g, clip));
+                Assert.Equal(Normal, StateOf(bitmap.GetPixel(45, 30)));
+            }
         }
 
         [Fact]
