@@ -66,6 +66,7 @@ namespace ImageControls
         public ImageButton()
         {
             InitializeComponent();
+            InitializeGraphics();
         }
 
         static ImageButton()
@@ -178,14 +179,6 @@ namespace ImageControls
         #endregion
 
         #region "Overloads"
-        protected override void OnCreateControl()
-        {
-            base.OnCreateControl();
-            // Graphics are built here rather than in the constructor, so iaDefault is null until
-            // the handle exists; StopPulsing and the tick handler rely on it being set.
-            InitializeGraphics();
-        }
-
         protected override void OnClick(EventArgs ea)
         {
             // release mouse capture

@@ -166,6 +166,23 @@ namespace ImageControls.Tests
         }
 
         [Fact]
+        public void PulseAndEnabledWorkBeforeTheButtonIsShown()
+        {
+            using (TestableImageButton unshown = new TestableImageButton())
+            {
+                unshown.Pulse = true;
+                unshown.Tick();
+                unshown.Pulse = false;
+                Assert.False(unshown.PulseTimer.Enabled);
+
+                unshown.Pulse = true;
+                Timer timer = unshown.PulseTimer;
+                unshown.Enabled = false;
+                Assert.False(timer.Enabled);
+            }
+        }
+
+        [Fact]
         public void AutoSizeFitsTheClientSizeToTheNormalPicture()
         {
             button.ImageList.ImageSize = new Size(30, 20);
