@@ -443,6 +443,11 @@ namespace ImageControls
                 {
                     components.Dispose();
                 }
+                if (timer != null)
+                {
+                    timer.Dispose();
+                }
+                iaDefault.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -136,7 +136,7 @@ namespace ImageControls.Tests
         }
 
         [Fact]
-        public void ClickWithStopPulsingAfterClickAndDisablingStopThePulse()
+        public void ClickWithStopPulsingAfterClickDisablingAndDisposingStopThePulse()
         {
             button.StopPulsingAfterClick = true;
             button.Pulse = true;
@@ -148,6 +148,12 @@ namespace ImageControls.Tests
             Timer timer = button.PulseTimer;
             button.Enabled = false;
             Assert.False(button.Pulse);
+            Assert.False(timer.Enabled);
+
+            button.Enabled = true;
+            button.Pulse = true;
+            timer = button.PulseTimer;
+            button.Dispose();
             Assert.False(timer.Enabled);
         }
 
