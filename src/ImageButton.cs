@@ -309,7 +309,8 @@ namespace ImageControls
                 Rectangle dest = ClientRectangle;
                 // An index outside the ImageList throws here; with the default index 0 an empty
                 // ImageList throws too.
-                pea.Graphics.DrawImage(ImageList.Images[index], dest, 0, 0, dest.Width, dest.Height, GraphicsUnit.Pixel, iaDefault);
+                using (Image image = ImageList.Images[index])
+                    pea.Graphics.DrawImage(image, dest, 0, 0, dest.Width, dest.Height, GraphicsUnit.Pixel, iaDefault);
             }
         }
 
@@ -318,9 +319,14 @@ namespace ImageControls
             if (autoSize)
             {
                 // resize the button to fit the normal image
-                if (ImageList != null && ImageList.Images[normalIndex] != null)
+                if (ImageList != null)
                 {
-                    SetClientSizeCore(ImageList.Images[normalIndex].Width, ImageList.Images[normalIndex].Height);
+                    // Each read of ImageList.Images returns a new bitmap, so it is read once and disposed.
+                    using (Image normal = ImageList.Images[normalIndex])
+                    {
+                        if (normal != null)
+                            SetClientSizeCore(normal.Width, normal.Height);
+                    }
                 }
             }
         }
