@@ -392,10 +392,9 @@ namespace ImageControls
 
         protected virtual bool DesignModeDetected()
         {
-            IDesignerHost idh = (IDesignerHost)GetService(typeof(IDesignerHost));
             // A designer host service is present only when sited on a design surface, which keeps
             // the timer off in the designer.
-            return !(idh == null);
+            return GetService(typeof(IDesignerHost)) != null;
         }
 
         protected virtual void TimerOnTick(object obj, EventArgs e)
