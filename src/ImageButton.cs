@@ -436,7 +436,6 @@ namespace ImageControls
         }
         #endregion
 
-        #region Component Designer generated code
         /// <summary> 
         /// Clean up any resources being used.
         /// </summary>
@@ -462,8 +461,6 @@ namespace ImageControls
         {
             this.components = new System.ComponentModel.Container();
         }
-
-        #endregion
 
         #endregion
     }
